@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using TorleLix.Common;
 using NStack;
 using Terminal.Gui;
+using Attribute = Terminal.Gui.Attribute;
 
 namespace TorleLix.TUI.Interactive.Utilities
 {

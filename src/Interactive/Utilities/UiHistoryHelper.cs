@@ -37,7 +37,9 @@ internal static class UiHistoryHelper
     {
         if (_history.Count > 0)
         {
+            // Disabled too, as a hidden window still takes hot keys such as F9 for its menu.
             _history.Peek().Visible = false;
+            _history.Peek().Enabled = false;
         }
 
         _history.Push(window);
@@ -48,8 +50,15 @@ internal static class UiHistoryHelper
 
     private static void OnInactivityDetected(object sender, ElapsedEventArgs e)
     {
-        // AutoReset stays on, so without input another screensaver is pushed every 5 minutes.
-        Application.MainLoop.Invoke(() => { Show(new FrmScreensaver()); });
+        // AutoReset stays on and fires every 5 minutes without input; a screensaver already on
+        // top stays the only one, so one key brings the UI back.
+        Application.MainLoop.Invoke(() =>
+        {
+            if (_history.Peek() is not FrmScreensaver)
+            {
+                Show(new FrmScreensaver());
+            }
+        });
     }
 
     private static void ResetInactivityTimer<T>(T args)
@@ -91,6 +100,7 @@ internal static class UiHistoryHelper
         {
             var top = _history.Peek();
             top.Visible = true;
+            top.Enabled = true;
             top.FocusFirst();
         }
         else

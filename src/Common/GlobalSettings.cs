@@ -1,0 +1,24 @@
+namespace TorleLix.Common
+{
+    /// <summary>
+    /// Section General of Settings.ini. Every value is read from and stored in IniFile.
+    /// </summary>
+    public class GlobalSettings
+    {
+        private const string Section = "General";
+
+        public static GlobalSettings Settings { get; } = new();
+
+        /// <summary>
+        /// Culture name the program runs in.
+        /// </summary>
+        public string Language => IniFile.Instance.GetValue(IniFile.SettingsFile, Section, "Language", "en");
+
+        public bool AutomaticConsoleUpdate
+        {
+            get => bool.TryParse(IniFile.Instance.GetValue(IniFile.SettingsFile, Section, nameof(AutomaticConsoleUpdate), null),
+                out var value) && value;
+            set => IniFile.Instance.SetValue(IniFile.SettingsFile, Section, nameof(AutomaticConsoleUpdate), value ? "true" : "false");
+        }
+    }
+}
