@@ -164,9 +164,8 @@ namespace TorleLix.Common
 
         public bool Autologin
         {
-            get => bool.TryParse(IniFile.Instance.GetValue(IniFile.AccountsFile, _section, nameof(Autologin), null),
-                out var value) && value;
-            set => IniFile.Instance.SetValue(IniFile.AccountsFile, _section, nameof(Autologin), value ? "true" : "false");
+            get => IniFile.Instance.GetBool(IniFile.AccountsFile, _section, nameof(Autologin));
+            set => IniFile.Instance.SetBool(IniFile.AccountsFile, _section, nameof(Autologin), value);
         }
 
         internal string Password => IniFile.Instance.GetValue(IniFile.AccountsFile, _section, nameof(Password), string.Empty);

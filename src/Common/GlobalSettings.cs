@@ -16,9 +16,8 @@ namespace TorleLix.Common
 
         public bool AutomaticConsoleUpdate
         {
-            get => bool.TryParse(IniFile.Instance.GetValue(IniFile.SettingsFile, Section, nameof(AutomaticConsoleUpdate), null),
-                out var value) && value;
-            set => IniFile.Instance.SetValue(IniFile.SettingsFile, Section, nameof(AutomaticConsoleUpdate), value ? "true" : "false");
+            get => IniFile.Instance.GetBool(IniFile.SettingsFile, Section, nameof(AutomaticConsoleUpdate));
+            set => IniFile.Instance.SetBool(IniFile.SettingsFile, Section, nameof(AutomaticConsoleUpdate), value);
         }
     }
 }

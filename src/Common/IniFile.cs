@@ -85,6 +85,19 @@ namespace TorleLix.Common
             }
         }
 
+        /// <summary>
+        /// False unless the value reads as true.
+        /// </summary>
+        public bool GetBool(string file, string section, string key)
+        {
+            return bool.TryParse(GetValue(file, section, key, null), out var value) && value;
+        }
+
+        public void SetBool(string file, string section, string key, bool value)
+        {
+            SetValue(file, section, key, value ? "true" : "false");
+        }
+
         public void SetValue(string file, string section, string key, string value)
         {
             lock (_files)
