@@ -48,8 +48,6 @@ namespace TorleLix.TUI
                 Environment.Exit(-1);
             }
 
-            // A Ctrl+C pressed before this point is discarded here.
-            _keepRunning = true;
             while (_keepRunning)
             {
                 // The flag is polled once a second, so shutdown can start up to a second after

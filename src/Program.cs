@@ -73,7 +73,9 @@ namespace TorleLix.TUI
                 IniFile.Instance.Close();
                 Environment.Exit(0);
             }
-            catch (InvalidOperationException)
+            // Only the lock file held by another instance; any other error ends the program with
+            // its own message.
+            catch (InvalidOperationException e) when (e.InnerException is IOException)
             {
                 Console.WriteLine(Resources.laeuftBereits);
                 Environment.Exit(0);

@@ -52,6 +52,21 @@ public class ScreenTests
     }
 
     [Fact]
+    public void FrmMain_GoingBack_ReleasesOnlyItsOwnRows_SoAnotherMainWindowCanGoBackToo()
+    {
+        using var folder = new ExampleFolder();
+        Bot.CurrentBot = new Bot();
+        using var ui = new FakeUi();
+        UiHistoryHelper.Show(new FrmMain());
+        UiHistoryHelper.Show(new FrmMain());
+
+        UiHistoryHelper.Back();
+        UiHistoryHelper.Back();
+
+        Assert.Empty(Application.Top.Subviews);
+    }
+
+    [Fact]
     public void FrmLogs_MergesTheLogsByTime_AddsNewEntries_AndStopsAfterBack()
     {
         using var folder = new ExampleFolder();

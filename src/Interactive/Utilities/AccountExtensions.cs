@@ -30,11 +30,10 @@ namespace TorleLix.TUI.Interactive.Utilities
             {
                 // A row not added through ToDataRow throws KeyNotFoundException here.
                 _accountMapping[row].Close();
+                _accountMapping.Remove(row);
             }
 
             dt.Clear();
-            // Clears the mappings of all tables, not just dt.
-            _accountMapping.Clear();
         }
 
         private class AccountWrapper
