@@ -58,7 +58,7 @@ namespace TorleLix.TUI
             System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = culture;
             try
             {
-                BaseProgram program;
+                Program program;
                 if (!IsRunningInForeground || StartupOptions.DisableTUI)
                 {
                     program = new BackgroundConsole();
@@ -69,7 +69,7 @@ namespace TorleLix.TUI
                 }
 
                 // IniFile is closed only after Start returns.
-                program.Start(((Program)program).Run);
+                program.Start(program.Run);
                 IniFile.Instance.Close();
                 Environment.Exit(0);
             }
