@@ -100,16 +100,16 @@ public class FrmLogs : Window, IFormEventListener
         }
     }
 
-    private List<LogEntry> GetLogs(ILogger l)
+    private List<LogEntry> GetLogs(ILogger logger)
     {
-        List<LogEntry> ll = [];
+        List<LogEntry> entries = [];
 
-        foreach (LogEntry le in l.GetEntries())
+        foreach (LogEntry entry in logger.GetEntries())
         {
-            ll.Add(le);
+            entries.Add(entry);
         }
 
-        return ll;
+        return entries;
     }
 
     private void Log_OnAnyNewEntry(object sender, GenericEventArgs<LogEntry> e)

@@ -17,11 +17,11 @@ namespace TorleLix.TUI.Interactive.Utilities
         /// <summary>
         /// The table must have the nine columns written in Update.
         /// </summary>
-        public static void ToDataRow(this Account a, TableView dt)
+        public static void ToDataRow(this Account a, TableView tableView)
         {
-            var newRow = dt.Table.NewRow();
-            dt.Table.Rows.Add(newRow);
-            _accountMapping.Add(newRow, new AccountWrapper(a, dt, newRow));
+            var newRow = tableView.Table.NewRow();
+            tableView.Table.Rows.Add(newRow);
+            _accountMapping.Add(newRow, new AccountWrapper(a, tableView, newRow));
         }
 
         public static void Cleanup(this DataTable dt)
