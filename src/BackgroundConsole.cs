@@ -67,8 +67,7 @@ namespace TorleLix.TUI
         private void BackgroundLogHandler(object sender, GenericEventArgs<LogEntry> e)
         {
             var color = ConsoleColor.White;
-            string text;
-            text = e.Value.Exception != null
+            var text = e.Value.Exception != null
                 ? e.Value.Time.ToString() + " " + e.Value.Weight + " " + e.Value.Source + " " + e.Value.Name + Environment.NewLine +
                   "   !##" + e.Value.Exception.Message + Environment.NewLine + "   !##" + e.Value.Exception.StackTrace
                 : $"{e.Value.Time} {e.Value.WeightString} {e.Value.Name} {e.Value.Entry}";
